@@ -11,14 +11,14 @@ namespace CalculaHash
         static void Main(string[] args)
         {
 
-            String PATH = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\xml";
+            String PATH = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "xml");
             DirectoryInfo di = new DirectoryInfo(PATH);
             FileInfo[] rgFiles = di.GetFiles("*.xml");
             Console.WriteLine("Número de Arquivos: " + rgFiles.Length);
             XmlNode node, node_remover;            
             foreach (FileInfo file in rgFiles)
             {
-                String fileName = PATH + "\\" + file.Name;
+                String fileName = Path.Combine(PATH, file.Name);
                 TextReader tr = new StreamReader(fileName, System.Text.Encoding.GetEncoding("iso-8859-1"));
 
                 String xml_txt = tr.ReadToEnd(); ;
