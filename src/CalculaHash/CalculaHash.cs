@@ -15,7 +15,7 @@ namespace CalculaHash
             DirectoryInfo di = new DirectoryInfo(PATH);
             FileInfo[] rgFiles = di.GetFiles("*.xml");
             Console.WriteLine("Número de Arquivos: " + rgFiles.Length);
-            XmlNode node, node_remover;            
+            XmlNode node;
             foreach (FileInfo file in rgFiles)
             {
                 String fileName = Path.Combine(PATH, file.Name);
@@ -34,7 +34,6 @@ namespace CalculaHash
                 if (node != null)
                 {
                     Console.WriteLine("Hash Arquivo:" + node.InnerText);
-                    node_remover = node;
                     node.RemoveAll();
                 }
 
