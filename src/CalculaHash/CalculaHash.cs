@@ -21,7 +21,7 @@ namespace CalculaHash
                 String fileName = Path.Combine(PATH, file.Name);
                 TextReader tr = new StreamReader(fileName, System.Text.Encoding.GetEncoding("iso-8859-1"));
 
-                String xml_txt = tr.ReadToEnd(); ;
+                String xml_txt = tr.ReadToEnd();
                 tr.Close();
 
                 XmlDocument doc;
@@ -60,7 +60,7 @@ namespace CalculaHash
                 }
             }
             Console.WriteLine("CONCLUIDO COM SUCESSO!");
-            String not_used = Console.ReadLine();
+            Console.ReadLine();
         }
     }
 }
